@@ -6,7 +6,6 @@ namespace WindowsService
     using System.ServiceProcess;
 
     using log4net;
-    using log4net.Repository.Hierarchy;
 
     using Heartbeat;
 
