@@ -84,6 +84,7 @@ namespace WindowsService
         private void InitializeComponent()
         {
             this.ServiceName = "AWSHeartbeatService";
+            this.CanShutdown = true;
         }
 
     }

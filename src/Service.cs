@@ -79,6 +79,7 @@ namespace WindowsService
         private void InitializeComponent()
         {
             this.ServiceName = "ALSAVANHeartbeatService";
+            this.CanShutdown = true;
         }
         #endregion
     }
@@ -93,7 +94,8 @@ namespace WindowsService
             ServiceBase[] ServicesToRun;
             ServicesToRun = new ServiceBase[] 
             { 
-                new ALSAVANHeartbeatService() 
+                new ALSAVANHeartbeatService(),
+                new AWSHeartbeatService()
             };
             // Blocks until every service in the array has stopped.
             ServiceBase.Run(ServicesToRun);

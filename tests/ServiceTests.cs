@@ -11,10 +11,12 @@ namespace WindowsService.Tests
     {
         private static readonly string LogPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Heartbeat.log");
 
-        [Fact]
-        public void StartBeatsAndStopEnds()
+        [Theory]
+        [InlineData(typeof(ALSAVANHeartbeatService))]
+        [InlineData(typeof(AWSHeartbeatService))]
+        public void StartBeatsAndStopEnds(Type serviceType)
         {
-            var service = new ALSAVANHeartbeatService();
+            var service = (ServiceBase)Activator.CreateInstance(serviceType);
             long from = LogLength();
 
             Call(service, "OnStart", new object[] { new string[0] });
@@ -31,6 +33,20 @@ namespace WindowsService.Tests
             Assert.Contains("INFO  Heartbeat" + Environment.NewLine, log);
             Assert.Contains("Commencing shutdown procedure...", log);
             Assert.Contains("Heartbeat service is now stopped", log);
+        }
+
+        [Theory]
+        [InlineData(typeof(ALSAVANHeartbeatService))]
+        [InlineData(typeof(AWSHeartbeatService))]
+        public void ShutdownIsAskedForAndLogged(Type serviceType)
+        {
+            var service = (ServiceBase)Activator.CreateInstance(serviceType);
+            long from = LogLength();
+
+            Assert.True(service.CanShutdown);
+            Call(service, "OnShutdown", new object[0]);
+
+            Assert.Contains("Shutdown has been called", LogSince(from));
         }
 
         [Fact]
