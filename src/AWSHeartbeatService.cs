@@ -33,8 +33,8 @@ namespace WindowsService
 
         protected override void OnStart(string[] args)
         {
-            // Failures are logged and swallowed, so OnStart returns normally and the service
-            // reports as started even if the worker never began.
+            // Failures are logged and then rethrown, so the service does not report as started
+            // when the worker never began.
             try
             {
                 Logger.Log.LogInfo("Initialising Heartbeat Service...");
@@ -51,6 +51,7 @@ namespace WindowsService
             catch (Exception ex)
             {
                 Logger.Log.LogInfo("Error in service:" + ex.ToString());
+                throw;
             }
         }
 

@@ -33,7 +33,7 @@ namespace WindowsService
         }
         protected override void OnStart(string[] args)
         {
-            // Any failure during startup is only logged, so OnStart still returns normally.
+            // Any failure during startup is logged and rethrown, so the service does not start.
             try
             {
                 Log.LogInfo("Initialising Heartbeat Service...");
@@ -52,6 +52,7 @@ namespace WindowsService
             catch (Exception ex)
             {
                 Log.LogInfo($"Error in service:{ex.ToString()}");
+                throw;
             }
         }
         protected override void OnStop()
